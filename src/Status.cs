@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class Status : MonoBehaviour
 {
+    public string serverUrl = "https://status.example:8443/s";
+
     /// <summary>
     /// Sends app, device model, store, OS and version as query parameters; the device id is read
     /// but not sent.
@@ -24,7 +26,7 @@ public class Status : MonoBehaviour
         os = WWW.EscapeURL(os);
         string version = Application.version;
 
-        string url = "https://status.example:8443/s?a=" + appid + "&m=" + model + "&s=" + subscription + "&v=" + os + "&l=" + store + "&d=" + version;
+        string url = serverUrl + "?a=" + appid + "&m=" + model + "&s=" + subscription + "&v=" + os + "&l=" + store + "&d=" + version;
         WWW www = new WWW(url);
         StartCoroutine(WaitForRequest(www));
     }
