@@ -24,6 +24,10 @@ public static class MainScene
             LayerMask.names[8 + 2 * ring] = "Ring" + ring;
             LayerMask.names[9 + 2 * ring] = "Ring" + ring + "c";
         }
+        // The collision matrix: a ring's orbs touch each other and their ring's centre disc.
+        for (int layer1 = 0; layer1 < 32; layer1++)
+            for (int layer2 = 0; layer2 < 32; layer2++)
+                Physics.IgnoreLayerCollision(layer1, layer2, layer1 < 8 || layer2 < 8 || layer1 / 2 != layer2 / 2 || (layer1 % 2 == 1 && layer2 % 2 == 1));
 
         var camera = new GameObject("Main Camera");
         camera.transform.position = new Vector3(0, 0, -10);
@@ -51,6 +55,7 @@ public static class MainScene
 
         GameObject center = Engine.Prefab("Center");
         Paint(center, new Color(0.9f, 0.9f, 1f, 0.3f));
+        center.AddComponent<SphereCollider>();
         Center aCenter = center.AddComponent<Center>();
 
         Ring aRing = Engine.Prefab("Ring").AddComponent<Ring>();

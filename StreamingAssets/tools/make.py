@@ -28,7 +28,7 @@ def lines(body, width=20):
     return count + 1
 
 
-quotes = defaultdict(list)
+quotes, heights = defaultdict(list), defaultdict(float)
 for line in open(os.path.join(here, "quotes.txt"), encoding="ascii"):
     if line.strip() and not line.startswith("#"):
         category, fixed, body = line.rstrip("\n").split("\t")
@@ -37,7 +37,11 @@ for line in open(os.path.join(here, "quotes.txt"), encoding="ascii"):
         quote_id = int(fixed) if fixed else (category << 32) + zlib.crc32(body.encode())
         assert quote_id >> 32 == category, body
         quotes[category].append((quote_id, body))
+        heights[category] += lines(body) * 0.75 + 1
 
+# GameScene scrolls the quote list between 0 and its height less 10, so a shorter list would
+# spring between the two every step.
+assert min(heights.values()) >= 10, heights
 for category, entries in quotes.items():
     data = b""
     for quote_id, body in entries:

@@ -99,8 +99,8 @@ namespace UnityEngine
         Force
     }
 
-    // No gravity and no collisions: a force changes the velocity, each physics step moves the
-    // body by its velocity and slows it by its drag.
+    // No gravity: a force changes the velocity, each physics step moves the body by its velocity
+    // and slows it by its drag.
     public class Rigidbody : Component
     {
         public bool isKinematic;
@@ -139,13 +139,15 @@ namespace UnityEngine
     {
     }
 
+    // A sphere of radius 0.5 times the object's scale.
     public class SphereCollider : Collider
     {
+        internal float Radius => System.Math.Max(System.Math.Abs(transform.lossyScale.x), System.Math.Abs(transform.lossyScale.y)) / 2;
+
         internal override bool Contains(float x, float y)
         {
-            Vector3 at = transform.position, size = transform.lossyScale;
-            float radius = System.Math.Max(System.Math.Abs(size.x), System.Math.Abs(size.y)) / 2;
-            return (x - at.x) * (x - at.x) + (y - at.y) * (y - at.y) <= radius * radius;
+            Vector3 at = transform.position;
+            return (x - at.x) * (x - at.x) + (y - at.y) * (y - at.y) <= Radius * Radius;
         }
     }
 
@@ -177,6 +179,13 @@ namespace UnityEngine
             return hit != null;
         }
 
+        static readonly bool[,] ignored = new bool[32, 32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) =>
+            ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
+
+        // Moves the bodies, then pushes apart overlapping spheres on layers that collide; a
+        // collider with no body, or a kinematic one, is not pushed.
         internal static void Step()
         {
             foreach (Rigidbody body in Engine.Live<Rigidbody>())
@@ -185,6 +194,30 @@ namespace UnityEngine
                 body.transform.position = body.transform.position + body.velocity * Time.fixedDeltaTime;
                 body.velocity = body.velocity * System.Math.Max(0, 1 - body.drag * Time.fixedDeltaTime);
             }
+            SphereCollider[] spheres = Engine.Live<SphereCollider>().Where(c => c.enabled).ToArray();
+            for (int i = 0; i < spheres.Length; i++)
+                for (int k = i + 1; k < spheres.Length; k++)
+                    if (!ignored[spheres[i].gameObject.layer, spheres[k].gameObject.layer]) Separate(spheres[i], spheres[k]);
+        }
+
+        static void Separate(SphereCollider a, SphereCollider b)
+        {
+            bool moveA = Dynamic(a), moveB = Dynamic(b);
+            if (!moveA && !moveB) return;
+            Vector3 pa = a.transform.position, pb = b.transform.position, d = pb - pa;
+            float distance = Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+            float overlap = a.Radius + b.Radius - distance;
+            if (overlap <= 0) return;
+            Vector3 away = distance > 0 ? d / distance : new Vector3(1, 0, 0);
+            Vector3 push = away * (moveA && moveB ? overlap / 2 : overlap);
+            if (moveA) a.transform.position = pa - push;
+            if (moveB) b.transform.position = pb + push;
+        }
+
+        static bool Dynamic(Collider c)
+        {
+            Rigidbody body = c.GetComponent<Rigidbody>();
+            return body != null && !body.isKinematic;
         }
     }
 
