@@ -11,7 +11,9 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
 
-        public static Camera main => Engine.Live<Camera>().FirstOrDefault();
+        static Camera found;
+
+        public static Camera main => found != null && found.gameObject.activeInHierarchy ? found : (found = Engine.Live<Camera>().FirstOrDefault());
 
         float UnitsPerPixel => 2 * orthographicSize / Screen.height;
 
@@ -194,10 +196,15 @@ namespace UnityEngine
                 body.transform.position = body.transform.position + body.velocity * Time.fixedDeltaTime;
                 body.velocity = body.velocity * System.Math.Max(0, 1 - body.drag * Time.fixedDeltaTime);
             }
-            SphereCollider[] spheres = Engine.Live<SphereCollider>().Where(c => c.enabled).ToArray();
-            for (int i = 0; i < spheres.Length; i++)
-                for (int k = i + 1; k < spheres.Length; k++)
-                    if (!ignored[spheres[i].gameObject.layer, spheres[k].gameObject.layer]) Separate(spheres[i], spheres[k]);
+            var layers = Engine.Live<SphereCollider>().Where(c => c.enabled).GroupBy(c => c.gameObject.layer).Select(g => g.ToArray()).ToArray();
+            for (int l1 = 0; l1 < layers.Length; l1++)
+                for (int l2 = l1; l2 < layers.Length; l2++)
+                {
+                    SphereCollider[] a = layers[l1], b = layers[l2];
+                    if (ignored[a[0].gameObject.layer, b[0].gameObject.layer]) continue;
+                    for (int i = 0; i < a.Length; i++)
+                        for (int k = l1 == l2 ? i + 1 : 0; k < b.Length; k++) Separate(a[i], b[k]);
+                }
         }
 
         static void Separate(SphereCollider a, SphereCollider b)

@@ -50,8 +50,15 @@ namespace UnityEngine
             return prefab;
         }
 
-        internal static IEnumerable<T> Live<T>() where T : Component =>
-            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
+        internal static List<T> Live<T>() where T : Component
+        {
+            var live = new List<T>();
+            foreach (GameObject go in objects)
+                if (go.activeInHierarchy)
+                    foreach (Component component in go.components)
+                        if (component is T found) live.Add(found);
+            return live;
+        }
 
         static List<MonoBehaviour> Running() => Live<MonoBehaviour>().Where(b => b.enabled && b.started).ToList();
 
@@ -81,9 +88,10 @@ namespace UnityEngine
                 if (!r.owner.alive) routines.Remove(r);
                 else if (r.yieldedAt < frame && r.resumeAt <= time) Advance(r);
             }
+            Camera camera = Camera.main;
             foreach (Renderer r in Live<Renderer>())
             {
-                bool visible = Camera.main != null && Camera.main.Sees(r.transform);
+                bool visible = camera != null && camera.Sees(r.transform);
                 if (visible && !r.wasVisible)
                     foreach (MonoBehaviour b in r.gameObject.components.OfType<MonoBehaviour>().ToList()) Call(b, "OnBecameVisible");
                 r.wasVisible = visible;

@@ -76,7 +76,12 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T GetComponent<T>()
+        {
+            foreach (Component component in components)
+                if (component is T found) return found;
+            return default;
+        }
 
         public T GetComponentInChildren<T>()
         {

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+// The engine and the game keep static state, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the player does, in a data folder of its own, and plays it through the
+// player's taps and screen printout.
+public abstract class Game : IDisposable
+{
+    protected readonly string data = Directory.CreateTempSubdirectory("quotes-").FullName;
+    protected readonly Player player = new Player();
+    protected GameScene scene;
+
+    // No status server answers here unless a test starts one.
+    protected void Start(string statusUrl = "http://127.0.0.1:1/s")
+    {
+        Engine.Reset();
+        Options._options = null;
+        UnityEngine.Random.InitState(1);
+        scene = MainScene.Build(data, statusUrl);
+    }
+
+    protected void Launch()
+    {
+        Start();
+        player.Wait(4);
+    }
+
+    public void Dispose()
+    {
+        Console.SetIn(new StringReader(""));
+        Directory.Delete(data, true);
+    }
+
+    protected string Screen => player.Screen();
+
+    protected List<(string text, int x, int y)> Texts() =>
+        Screen.Split('\n').Select(line => Regex.Match(line, @"^text y (-?\d+): (.*)$")).Where(m => m.Success)
+            .SelectMany(m => m.Groups[2].Value.Split("  ").Select(item => Regex.Match(item, @"^(.*) @(-?\d+)$"))
+                .Select(i => (i.Groups[1].Value, int.Parse(i.Groups[2].Value), int.Parse(m.Groups[1].Value))))
+            .ToList();
+
+    protected void TapText(string text)
+    {
+        var found = Texts().First(t => t.text == text);
+        player.Tap(found.x, found.y);
+    }
+
+    protected List<(string label, int x, int y)> Buttons() =>
+        Regex.Matches(Screen, @"(button|label) ""([^""]*)"" x (\d+)-(\d+) y (\d+)-(\d+)")
+            .Select(m => (m.Groups[2].Value, (int.Parse(m.Groups[3].Value) + int.Parse(m.Groups[4].Value)) / 2,
+                (int.Parse(m.Groups[5].Value) + int.Parse(m.Groups[6].Value)) / 2)).ToList();
+
+    protected void TapButton(string label)
+    {
+        var button = Buttons().First(b => b.label.StartsWith(label));
+        player.Tap(button.x, button.y);
+    }
+
+    protected void OpenAuthor(string author)
+    {
+        TapText(author);
+        player.Wait(3);
+    }
+
+    // Taps the quote card's right edge, clear of its tiles.
+    protected void OpenQuote(int index)
+    {
+        Match card = Regex.Matches(Screen, @"card x \d+-\d+ y (\d+)-(\d+)")[index];
+        player.Tap(1060, (int.Parse(card.Groups[1].Value) + int.Parse(card.Groups[2].Value)) / 2);
+        player.Wait(4);
+    }
+
+    // Taps each letter's orb on the rings (one on the screen), which then floats to the centre.
+    protected void TapWord(string word)
+    {
+        foreach (char letter in word) TapOrb(OrbOf(o => o.ring.idx > 0 && o.chr == letter && Math.Abs(o.transform.position.x) < 5));
+        player.Wait(1);
+    }
+
+    protected void TapOrb(Orb orb) => player.Tap(540 + orb.transform.position.x * 96, 960 + orb.transform.position.y * 96);
+
+    protected void Submit()
+    {
+        TapText("★");
+        player.Wait(2);
+        player.Tap(540, 1500);
+        player.Wait(3);
+    }
+
+    // The tile rows below the board, or on the quote cards, as text: a word gap is a space.
+    protected List<string> TileRows(int below = 1000) =>
+        Texts().Where(t => t.y < below && (t.text.Length == 1 || t.text == "_")).GroupBy(t => t.y).OrderByDescending(g => g.Key)
+            .Select(row => string.Concat(row.OrderBy(t => t.x).Select((t, i) => (i > 0 && t.x - row.OrderBy(u => u.x).ElementAt(i - 1).x > 60 ? " " : "") + t.text)))
+            .ToList();
+
+    protected Orb OrbOf(Func<Orb, bool> where) =>
+        UnityEngine.Object.FindObjectsOfType<Orb>().First(o => o.ring != null && where(o));
+
+    protected bool WaitFor(Func<bool> condition, float seconds)
+    {
+        for (float waited = 0; waited < seconds; waited += 0.1f)
+        {
+            if (condition()) return true;
+            player.Wait(0.1f);
+        }
+        return false;
+    }
+
+    // A message's row of letters, such as "PUZZLE" at 0.65 above the centre.
+    protected string Message(int y) => string.Concat(Texts().Where(t => t.y == y).Select(t => t.text));
+}
