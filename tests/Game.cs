@@ -25,6 +25,29 @@ public abstract class Game : IDisposable
         scene = MainScene.Build(data, statusUrl);
     }
 
+    // An in-process status server on 127.0.0.1 that answers one request with the reply; the
+    // task gives the request's query.
+    protected static (string url, System.Threading.Tasks.Task<string> query) StatusServer(string reply)
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        var query = System.Threading.Tasks.Task.Run(() =>
+        {
+            System.Net.HttpListenerContext context = listener.GetContext();
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply);
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+            listener.Stop();
+            return context.Request.Url.Query;
+        });
+        return ("http://127.0.0.1:" + port + "/s", query);
+    }
+
     protected void Launch()
     {
         Start();

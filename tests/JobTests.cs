@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Threading.Tasks;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -221,27 +220,12 @@ public class JobTests : Game
     }
 
     [Fact]
-    public void Status_report_sends_the_parameters_and_stores_the_flags()
+    public async Task Status_report_sends_the_parameters_and_stores_the_flags()
     {
-        var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        var listener = new HttpListener();
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        listener.Start();
-        Task<string> query = Task.Run(() =>
-        {
-            HttpListenerContext context = listener.GetContext();
-            byte[] reply = System.Text.Encoding.UTF8.GetBytes("aee=1 aew=0 ael=1");
-            context.Response.OutputStream.Write(reply, 0, reply.Length);
-            context.Response.Close();
-            return context.Request.Url.Query;
-        });
-        Start("http://127.0.0.1:" + port + "/s");
+        var server = StatusServer("aee=1 aew=0 ael=1");
+        Start(server.url);
         player.Wait(0.1f);
-        listener.Stop();
-        Assert.Matches(@"^\?a=\w+&m=.+&s=-&v=.+&l=Google&d=1\.0$", query.Result);
+        Assert.Matches(@"^\?a=\w+&m=.+&s=-&v=.+&l=Google&d=1\.0$", await server.query);
         Options._options = null;
         Assert.Equal((1, 0, 1), (Options.options().aee, Options.options().aew, Options.options().ael));
     }
