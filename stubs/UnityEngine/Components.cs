@@ -107,12 +107,11 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public float drag;
-        public float mass = 1;
         internal Vector3 velocity;
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (!isKinematic) velocity = velocity + force * (Time.fixedDeltaTime / mass);
+            if (!isKinematic) velocity = velocity + force * Time.fixedDeltaTime;
         }
 
         internal override void CopyFrom(Component original, Dictionary<Object, Object> map)
@@ -120,7 +119,6 @@ namespace UnityEngine
             var body = (Rigidbody)original;
             isKinematic = body.isKinematic;
             drag = body.drag;
-            mass = body.mass;
         }
     }
 

@@ -32,6 +32,7 @@ namespace UnityEngine
         // Forgets the whole scene and its timers, as a fresh start of the engine.
         public static void Reset()
         {
+            foreach (GameObject go in objects) go.destroyed = true;
             objects = new List<GameObject>();
             doomed = new List<GameObject>();
             invokes = new List<(MonoBehaviour, string, double)>();
