@@ -60,10 +60,6 @@ namespace UnityEngine
 
         public void SetActive(bool value) => activeSelf = value;
 
-        internal GameObject root => transform.parent == null ? this : transform.parent.gameObject.root;
-
-        internal bool inScene => !destroyed && !root.prefab;
-
         internal bool activeInHierarchy =>
             activeSelf && !destroyed && (transform.parent == null ? !prefab : transform.parent.gameObject.activeInHierarchy);
 
