@@ -118,9 +118,11 @@ public abstract class Game : IDisposable
 
     // The tile rows below the board, or on the quote cards, as text: a word gap is a space.
     protected List<string> TileRows(int below = 1000) =>
-        Texts().Where(t => t.y < below && (t.text.Length == 1 || t.text == "_")).GroupBy(t => t.y).OrderByDescending(g => g.Key)
-            .Select(row => string.Concat(row.OrderBy(t => t.x).Select((t, i) => (i > 0 && t.x - row.OrderBy(u => u.x).ElementAt(i - 1).x > 60 ? " " : "") + t.text)))
-            .ToList();
+        Texts().Where(t => t.y < below && t.text.Length == 1).GroupBy(t => t.y).OrderByDescending(g => g.Key)
+            .Select(row => Row(row.OrderBy(t => t.x).ToList())).ToList();
+
+    static string Row(List<(string text, int x, int y)> tiles) =>
+        string.Concat(tiles.Select((t, i) => (i > 0 && t.x - tiles[i - 1].x > 60 ? " " : "") + t.text));
 
     protected Orb OrbOf(Func<Orb, bool> where) =>
         UnityEngine.Object.FindObjectsOfType<Orb>().First(o => o.ring != null && where(o));
