@@ -46,6 +46,7 @@ public static class MainScene
         Dot aDot = dot.AddComponent<Dot>();
 
         GameObject orb = Engine.Prefab("Orb");
+        orb.layer = 2; // "Ignore Raycast": a tile on a card lets the tap through to the card
         Paint(orb, new Color(0.1f, 0.1f, 0.5f));
         orb.AddComponent<Rigidbody>().drag = 5;
         orb.AddComponent<SphereCollider>();

@@ -91,11 +91,11 @@ public abstract class Game : IDisposable
         player.Wait(3);
     }
 
-    // Taps the quote card's right edge, clear of its tiles.
+    // Taps the first tile of the quote card's top row, where a person taps.
     protected void OpenQuote(int index)
     {
-        Match card = Regex.Matches(Screen, @"card x \d+-\d+ y (\d+)-(\d+)")[index];
-        player.Tap(1060, (int.Parse(card.Groups[1].Value) + int.Parse(card.Groups[2].Value)) / 2);
+        Match tile = Regex.Matches(Screen, @"card x .*\ntext y (-?\d+): \S+ @(\d+)")[index];
+        player.Tap(int.Parse(tile.Groups[2].Value), int.Parse(tile.Groups[1].Value));
         player.Wait(4);
     }
 

@@ -169,11 +169,12 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // The nearest enabled collider whose outline holds the ray's x, y.
+        // The nearest enabled collider whose outline holds the ray's x, y, leaving out layer 2,
+        // "Ignore Raycast", as the default mask does.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             Collider hit = Engine.Live<Collider>()
-                .Where(c => c.enabled && c.transform.position.z - ray.origin.z <= maxDistance && c.Contains(ray.origin.x, ray.origin.y))
+                .Where(c => c.enabled && c.gameObject.layer != 2 && c.transform.position.z - ray.origin.z <= maxDistance && c.Contains(ray.origin.x, ray.origin.y))
                 .OrderBy(c => c.transform.position.z).FirstOrDefault();
             hitInfo = new RaycastHit { transform = hit?.transform };
             return hit != null;
