@@ -421,10 +421,10 @@ public class GameScene :	MonoBehaviour {
 				// Remove ' and ( chars...
 				string word = inWord;
 				// Leading quote marks and brackets are stripped off, along with trailing quote
-				// marks and punctuation, so the word matches the solved-word list. "U.S." is the
+				// marks, brackets and punctuation, so the word matches the solved-word list. "U.S." is the
 				// one exception: it is turned into "US" instead of being cut down.
 				while(word.StartsWith("'") || word.StartsWith("(")) { word = word.Substring(1, word.Length-1); }
-				while(word.EndsWith("'") || word.StartsWith("(")) { word = word.Substring(0, word.Length-1); }
+				while(word.EndsWith("'") || word.EndsWith(")")) { word = word.Substring(0, word.Length-1); }
 				while(word.EndsWith(",") || 
 				      word.EndsWith(".") ||
 				      word.EndsWith(";") ||
@@ -914,7 +914,7 @@ public class GameScene :	MonoBehaviour {
 			o.solved = true;
 			o.correct = results.Count != 0;
 			if (o.correct) { 
-				o.partOfWord = results [0];
+				o.partOfWord = results [0].Substring (0, orbChrs.Length);
 			} else {
 				o.partOfWord = null;
 			}
@@ -2598,7 +2598,9 @@ public class GameScene :	MonoBehaviour {
 
 		}
 
-		demoId = 0;
+		if (myDemoId == this.demoId) {
+			demoId = 0;
+		}
 
 
 	}

@@ -325,8 +325,8 @@ public class Ring : MonoBehaviour
                     continue;
                 }
 
-                float deltaX = tempMoveX[k] - tempMoveX[i];
-                float deltaY = tempMoveY[k] - tempMoveY[i];
+                float deltaX = tempMoveX[i] - tempMoveX[k];
+                float deltaY = tempMoveY[i] - tempMoveY[k];
                 // Coincident orbs are skipped, because 1/0 would give an infinite force.
                 if (deltaX == 0 && deltaY == 0)
                 {

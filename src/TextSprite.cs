@@ -16,6 +16,10 @@ public class TextSprite : MonoBehaviour
     public Vector3 lastPosition;
     public Vector3 lastScale;
     public float lastAlpha;
+    // The values the last queued keyframe ends on, which the next one queued starts from.
+    private Vector3 nextPosition;
+    private Vector3 nextScale;
+    private float nextAlpha;
     public bool accelerateSmart;
     private bool smartSetupEnded;
     public List<Vector3> positions = new List<Vector3>();
@@ -128,11 +132,11 @@ public class TextSprite : MonoBehaviour
     /// </summary>
     public void SmartInit(Vector3 v3Position, Vector3 v3Scale, float a)
     {
-        transform.localPosition = lastPosition = v3Position;
-        transform.localScale = lastScale = v3Scale;
+        transform.localPosition = lastPosition = nextPosition = v3Position;
+        transform.localScale = lastScale = nextScale = v3Scale;
         // Apply transparency
         Color newColor = GetComponent<Renderer>().material.color;
-        newColor.a = lastAlpha = a;
+        newColor.a = lastAlpha = nextAlpha = a;
         GetComponent<Renderer>().material.color = newColor;
     }
 
@@ -142,9 +146,9 @@ public class TextSprite : MonoBehaviour
     /// </summary>
     public void SmartNop()
     {
-        positions.Add(lastPosition);
-        scales.Add(lastScale);
-        alphas.Add(lastAlpha);
+        positions.Add(nextPosition);
+        scales.Add(nextScale);
+        alphas.Add(nextAlpha);
     }
 
     void SmartSetupStart()
@@ -161,43 +165,43 @@ public class TextSprite : MonoBehaviour
     public void SmartPosition(Vector2 v2)
     {
         SmartSetupStart();
-        // The enqueue methods set the last* fields to the queued target, so successive calls chain
+        // The enqueue methods set the next* fields to the queued target, so successive calls chain
         // from each other's end values rather than from the current on-screen state.
-        positions.Add(lastPosition = new Vector3(v2.x, v2.y, lastPosition.z));
-        scales.Add(lastScale);
-        alphas.Add(lastAlpha);
+        positions.Add(nextPosition = new Vector3(v2.x, v2.y, nextPosition.z));
+        scales.Add(nextScale);
+        alphas.Add(nextAlpha);
     }
 
     public void SmartPositionAlpha(Vector2 v2, float a)
     {
         SmartSetupStart();
-        positions.Add(lastPosition = new Vector3(v2.x, v2.y, lastPosition.z));
-        scales.Add(lastScale);
-        alphas.Add(lastAlpha = a);
+        positions.Add(nextPosition = new Vector3(v2.x, v2.y, nextPosition.z));
+        scales.Add(nextScale);
+        alphas.Add(nextAlpha = a);
     }
 
     public void SmartAlpha(float a)
     {
         SmartSetupStart();
-        positions.Add(lastPosition);
-        scales.Add(lastScale);
-        alphas.Add(lastAlpha = a);
+        positions.Add(nextPosition);
+        scales.Add(nextScale);
+        alphas.Add(nextAlpha = a);
     }
 
     public void SmartScale(Vector2 v2)
     {
         SmartSetupStart();
-        positions.Add(lastPosition);
+        positions.Add(nextPosition);
         // The Vector2 becomes a Vector3 with z set to 0.
-        scales.Add(lastScale = v2);
-        alphas.Add(lastAlpha);
+        scales.Add(nextScale = v2);
+        alphas.Add(nextAlpha);
     }
 
     public void SmartScaleAlpha(Vector2 v2, float a)
     {
         SmartSetupStart();
-        positions.Add(lastPosition);
-        scales.Add(lastScale = v2);
-        alphas.Add(lastAlpha = a);
+        positions.Add(nextPosition);
+        scales.Add(nextScale = v2);
+        alphas.Add(nextAlpha = a);
     }
 }

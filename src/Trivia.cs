@@ -243,7 +243,7 @@ public class Trivia {
       byte[] bytes = req.bytes;
       fs = new MemoryStream (bytes);
     } else {
-      fs = new FileStream (fname, System.IO.FileMode.Open);
+      fs = new FileStream (fname, System.IO.FileMode.Open, FileAccess.Read);
     }
     BinaryReader iss = new BinaryReader(fs);
     int lastRow = -1;
@@ -340,11 +340,10 @@ public class Trivia {
     String subtotal = " ";
     foreach (string subtotalarg in args) {
       string subtotalstr = subtotalarg;
-      // An empty token, as two adjacent spaces produce, stops the loop, so nothing after it is
-      // split.
+      // An empty token, as two adjacent spaces produce, is skipped.
       if (subtotalstr == null || subtotalstr.Length == 0)
       {
-        break;
+        continue;
       }
       
       subtotalstr = subtotalstr.ToUpper();
@@ -607,7 +606,7 @@ public class Trivia {
       gemValue = 3;
     } else if (chr == 'K') {
       gemValue = 3;
-    } else if (chr == 'D' || chr == 'H' || chr == 'V' || chr == 'W' || chr == 'Y') {
+    } else if (chr == 'F' || chr == 'H' || chr == 'V' || chr == 'W' || chr == 'Y') {
       gemValue = 4;
     } else if (chr == 'B' || chr == 'C' || chr == 'M' || chr == 'P') {
       gemValue = 4;

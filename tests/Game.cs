@@ -48,6 +48,23 @@ public abstract class Game : IDisposable
         return ("http://127.0.0.1:" + port + "/s", query);
     }
 
+    // Puts a quote of the test's own in place of an author's quotes, in the data file's layout:
+    // four records (ids 1 to 4, so the list is long enough to rest) with no signature, then the
+    // rows' ends.
+    protected void OwnQuote(int categoryId, string body)
+    {
+        Application.streamingAssetsPath = data;
+        byte[] text = System.Text.Encoding.UTF8.GetBytes(body);
+        using var writer = new BinaryWriter(File.Create(Path.Combine(data, categoryId + "1.dat")));
+        for (byte id = 1; id <= 4; id++)
+        {
+            writer.Write(new byte[] { 3, (byte)categoryId, id, 0, 0, 0, 0, 0, 1 });
+            writer.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(text.Length));
+            writer.Write(text);
+        }
+        writer.Write(new byte[50]);
+    }
+
     protected void Launch()
     {
         Start();

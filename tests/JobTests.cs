@@ -77,6 +77,12 @@ public class JobTests : Game
         Assert.Equal("__EA_ __I_I__ _A_E", TileRows(400)[0]);
         Assert.Contains("DRAG TO ROTATE THE RINGS", Texts().Select(t => t.text));
         Assert.True(Options.options().gaveRotateHint);
+        // The orbs of the part-filled third ring slide apart instead of clumping.
+        player.Wait(10);
+        Vector3[] third = scene.rings[3].orbs.Select(o => o.transform.position).ToArray();
+        for (int i = 0; i < third.Length; i++)
+            for (int j = i + 1; j < third.Length; j++)
+                Assert.True(Mathf.Sqrt((third[i].x - third[j].x) * (third[i].x - third[j].x) + (third[i].y - third[j].y) * (third[i].y - third[j].y)) > 1.1f);
     }
 
     [Fact]
@@ -131,6 +137,15 @@ public class JobTests : Game
         player.Wait(5);
         Assert.Equal(2, Options.options().numCreditsLeft);
         Assert.True(File.Exists(Path.Combine(data, "cr-" + ((17L << 32) + 727667204) + ".dat")));
+
+        // A word in brackets is revealed as well.
+        Launch();
+        OwnQuote(10, "Man is by nature a (political) animal.");
+        OpenAuthor("Aristotle");
+        OpenQuote(0);
+        TapWord("POLITICAL");
+        Submit();
+        Assert.Equal("(POLITICAL) A_I_A_.", TileRows(400)[1]);
     }
 
     [Fact]
