@@ -2101,12 +2101,6 @@ public class GameScene :	MonoBehaviour {
         }
     }
 
-    int CalculateBannerHeight325090()
-    {
-        return 0;
-    }
-
-
     void OnGUI()
     {
 
