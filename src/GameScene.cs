@@ -246,7 +246,7 @@ public class GameScene :	MonoBehaviour {
 			// letters appear staggered. Each unit of delay moves the start back another 600.
 			int msgIdx = UnityEngine.Random.Range (-100 / Orb.MESSAGE_DELTA, 0) * Orb.MESSAGE_DELTA + delay * -100 * 6;
 			// Centres the text on x0. For example, with 5 characters the offsets run from -2 to 2.
-			float offset = (float)i - (float)numchars / 2 + 0.5f;
+			float offset = i - (float)numchars / 2 + 0.5f;
 			Orb orb = Instantiate (aLiteOrb);
 			orb.isMessage = true;
 			orb.messageIdx = msgIdx;
@@ -867,7 +867,7 @@ public class GameScene :	MonoBehaviour {
 
 		int oIdx = 0;
 		foreach (Orb orb in orbsList) {
-			char c = (char)orb.chr;
+			char c = orb.chr;
 			if (c == (char)0x2605) {
 				continue;
 			}
@@ -1087,7 +1087,7 @@ public class GameScene :	MonoBehaviour {
 							y0 = p.targetLocalPosition.x;
 							y = p.targetLocalPosition.y - 2.5f;
 
-							int localPoints = Trivia.PointsForChar ((char)p.chr);
+							int localPoints = Trivia.PointsForChar (p.chr);
 
 							TextSprite numText = Instantiate (aTextSprite);
 							numText.Text = "" + localPoints;
@@ -1595,7 +1595,7 @@ public class GameScene :	MonoBehaviour {
 				signatureCards.transform.position += new Vector3(0, this.signatureCardsSpeed, 0);
 				
 				if (signatureCards.transform.position.y > this.signatureCardsMinY) {
-					Vector2 v = (Vector2)signatureCards.transform.position;
+					Vector2 v = signatureCards.transform.position;
 					v.y = this.signatureCardsMinY;
 					signatureCards.transform.position = v;
 				}
@@ -1610,7 +1610,7 @@ public class GameScene :	MonoBehaviour {
 				signatureCards.transform.position -= new Vector3(0, this.signatureCardsSpeed, 0);
 
 				if (signatureCards.transform.position.y < this.signatureCardsMaxY) {
-					Vector2 v = (Vector2)signatureCards.transform.position;
+					Vector2 v = signatureCards.transform.position;
 					v.y = this.signatureCardsMaxY;
 					signatureCards.transform.position = v;
 				}
@@ -1652,7 +1652,7 @@ public class GameScene :	MonoBehaviour {
 				quoteCards.transform.position += new Vector3(0, this.quoteCardsSpeed, 0);
 							
 				if (quoteCards.transform.position.y > this.quoteCardsMinY) {
-					Vector2 v = (Vector2)quoteCards.transform.position;
+					Vector2 v = quoteCards.transform.position;
 					v.y = this.quoteCardsMinY;
 					quoteCards.transform.position = v;
 				}
@@ -1662,7 +1662,7 @@ public class GameScene :	MonoBehaviour {
 				quoteCards.transform.position -= new Vector3(0, this.quoteCardsSpeed, 0);
 
 				if (quoteCards.transform.position.y < this.quoteCardsMaxY) {
-					Vector2 v = (Vector2)quoteCards.transform.position;
+					Vector2 v = quoteCards.transform.position;
 					v.y = this.quoteCardsMaxY;
 					quoteCards.transform.position = v;
 				}

@@ -93,7 +93,7 @@ public class Orb : MonoBehaviour {
 			}
 		}
 
-		textSprite = Instantiate(aTextSprite) as TextSprite;
+		textSprite = Instantiate(aTextSprite);
 		textSprite.transform.parent = transform;
 		textSprite.transform.localPosition = new Vector3(0, 0, -1f);
 		textSprite.GetComponentInChildren<TextSprite>().Text = s;
@@ -566,23 +566,23 @@ public class Orb : MonoBehaviour {
 			Destroy(dot5.gameObject);
 		}
 		if (multiplier >= 1 && dot1 == null) {
-			dot1 = Instantiate (aDot) as Dot;
+			dot1 = Instantiate (aDot);
 			dot1.transform.parent = transform;
 		}
 		if (multiplier >= 2 && dot2 == null) {
-			dot2 = Instantiate (aDot) as Dot;
+			dot2 = Instantiate (aDot);
 			dot2.transform.parent = transform;
 		}
 		if (multiplier >= 3 && dot3 == null) {
-			dot3 = Instantiate (aDot) as Dot;
+			dot3 = Instantiate (aDot);
 			dot3.transform.parent = transform;
 		}
 		if (multiplier >= 4 && dot4 == null) {
-			dot4 = Instantiate (aDot) as Dot;
+			dot4 = Instantiate (aDot);
 			dot4.transform.parent = transform;
 		}
 		if (multiplier >= 5 && dot5 == null) {
-			dot5 = Instantiate (aDot) as Dot;
+			dot5 = Instantiate (aDot);
 			dot5.transform.parent = transform;
 		}
 

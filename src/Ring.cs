@@ -434,7 +434,7 @@ public class Ring : MonoBehaviour
             chr = Trivia.c().GetFreqUpperLetter();
 
             // Spaces the start orbs evenly, at 2π/numStartOrbs apart.
-            float theta = (float)(2 * Mathf.PI * i) / numStartOrbs;
+            float theta = 2 * Mathf.PI * i / numStartOrbs;
             float xPosition = radius * Mathf.Cos(theta);
             float yPosition = radius * Mathf.Sin(theta);
 

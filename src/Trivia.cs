@@ -738,7 +738,7 @@ public class Trivia {
 	  Debug.Log("Save to " + fname2);
 	  Stream oss = new FileStream(fname2, FileMode.Create);
 	  BinaryWriter writer = new BinaryWriter(oss);
-    short dummyvalue = (short)1;
+    short dummyvalue = 1;
     writer.Write (dummyvalue);
     foreach (string word in solvedWordsToWrite) {
         writer.Write((byte)1);
