@@ -2735,28 +2735,28 @@ public class GameScene :	MonoBehaviour {
 			File.Move(file, file2);
 
 			Stream stream = new FileStream(file2, FileMode.Open);
-			BinaryReader bw = new BinaryReader(stream);
+			BinaryReader br = new BinaryReader(stream);
 			
 			// The field order must match Save exactly: Int16 version, Int32 marker, Int32 state,
 			// Int64 puzzle id, Int32 end marker.
-			int version = bw.ReadInt16 ();
+			int version = br.ReadInt16 ();
 			if (version > 1) {
-				bw.Close ();
+				br.Close ();
 				return 0;
 			}
 			
-			int b2 = bw.ReadInt32 ();
+			int b2 = br.ReadInt32 ();
 			
-			int readState = bw.ReadInt32 ();
-			long readCurrentPuzzleId = bw.ReadInt64 ();
+			int readState = br.ReadInt32 ();
+			long readCurrentPuzzleId = br.ReadInt64 ();
 			
 			Debug.Log ("readState " + readState);
 			Debug.Log ("readCurrentPuzzleId " + readCurrentPuzzleId);
 			
-			int end999 = bw.ReadInt32 ();
+			int end999 = br.ReadInt32 ();
 			Debug.Log ("end999 " + end999);
 			
-			bw.Close ();
+			br.Close ();
 
 			File.Delete (file2);
 

@@ -301,13 +301,13 @@ public class Ring : MonoBehaviour
     void FixedUpdateSlideOrbs()
     {
         int n = orbs.Count;
-        float[] tempMoveX = new float[n];
-        float[] tempMoveY = new float[n];
+        float[] positionsX = new float[n];
+        float[] positionsY = new float[n];
 
         for (int i = 0; i < n; i++)
         {
-            tempMoveX[i] = orbs[i].transform.position.x;
-            tempMoveY[i] = orbs[i].transform.position.y;
+            positionsX[i] = orbs[i].transform.position.x;
+            positionsY[i] = orbs[i].transform.position.y;
         }
 
         for (int i = 0; i < n; i++)
@@ -325,8 +325,8 @@ public class Ring : MonoBehaviour
                     continue;
                 }
 
-                float deltaX = tempMoveX[i] - tempMoveX[k];
-                float deltaY = tempMoveY[i] - tempMoveY[k];
+                float deltaX = positionsX[i] - positionsX[k];
+                float deltaY = positionsY[i] - positionsY[k];
                 // Coincident orbs are skipped, because 1/0 would give an infinite force.
                 if (deltaX == 0 && deltaY == 0)
                 {
@@ -349,8 +349,8 @@ public class Ring : MonoBehaviour
                 yForce += direction * forceMagnitude * springMagnitude;
             }
 
-            float deltaWX = 0 - tempMoveX[i];
-            float deltaWY = 0 - tempMoveY[i];
+            float deltaWX = 0 - positionsX[i];
+            float deltaWY = 0 - positionsY[i];
             float ringDistance = Mathf.Sqrt(deltaWX*deltaWX + deltaWY*deltaWY);
             float ringSpringMagnitude = ringDistance - radius - 0.5f;
             // Within 0.2 of the rest distance there is no ring pull, and from there it pulls
@@ -430,8 +430,7 @@ public class Ring : MonoBehaviour
                 break;
             }
 
-            char chr = '\0';
-            chr = Trivia.c().GetFreqUpperLetter();
+            char chr = Trivia.c().GetFreqUpperLetter();
 
             // Spaces the start orbs evenly, at 2π/numStartOrbs apart.
             float theta = 2 * Mathf.PI * i / numStartOrbs;
